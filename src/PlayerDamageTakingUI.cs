@@ -25,7 +25,7 @@ public class PlayerDamageTakingUI : MonoBehaviour
     private List<UnityEngine.Renderer> RenderersToChange = new List<UnityEngine.Renderer>();
     
     public InGameUIController gameUIController; 
-    public UIGameManager uiManager; 
+    public UIManager uiManager; 
     
     private UnityEngine.Material playerMaterial;
     private bool invincible = false;
