@@ -30,7 +30,8 @@ public sealed class Game : IDisposable
     public void Load(string scene)
     {
         SceneManager.LoadScene(scene);
-        Run("frames 1");
+        // Two frames hold at least one physics step, so the player rests on the ground.
+        Run("frames 2");
     }
 
     public string Run(string command) => Program.Run(command);
