@@ -66,6 +66,8 @@ public class EnemyTests
         Assert.Equal(1f, Time.timeScale);
     }
 
+    static bool Near(Quaternion a, Quaternion b) => Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > 0.9999f;
+
     [Fact]
     public void EelWaitsBlinksAndMovesWhileClamFishAndMaboiRunTheirCycles()
     {
@@ -93,7 +95,7 @@ public class EnemyTests
             if (fishStage == 0 && y <= -10f || fishStage == 1 && y >= 30f || fishStage == 2 && y <= -30f) fishStage++;
             if (maboiStage == 0 && walker.position.z >= 89.5f || maboiStage == 1 && walker.position.z <= 70.5f) maboiStage++;
             Quaternion lid = clam.highSide.transform.localRotation;
-            if (clamStage == 0 && Quaternion.Angle(lid, closed) < 1f || clamStage == 1 && Quaternion.Angle(lid, Quaternion.identity) < 2f) clamStage++;
+            if (clamStage == 0 && Near(lid, closed) || clamStage == 1 && Near(lid, Quaternion.identity)) clamStage++;
         }
         Assert.Equal(3, blinks);
         Assert.InRange(eel.position.x, -30.5f, -30f);
