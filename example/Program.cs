@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -22,11 +21,10 @@ public static class Program
         "ResetLeaderboard", "Unclip",
     };
 
-    const string Help = "commands, one a line:\n"
+    static readonly string Help = "commands, one a line:\n"
         + "  keys K ...   hold these keys from the next frame on (W A S D Space P); keys alone lets go\n"
         + "  frames N     run N frames of 1/60 s\n"
-        + "  click NAME   press a button: " + "LoadLevelSelect LoadTitleScreen ShowTitleScreen StartGame ShowOptionsScreen\n"
-        + "               ShowLeaderboardScreen PauseGame ResumeGame RestartGame QuitGame SaveGameData ResetLeaderboard Unclip\n"
+        + "  click NAME   press a button: " + string.Join(" ", Buttons) + "\n"
         + "  volume V     move the options volume slider to V\n"
         + "  show         print the screen";
 

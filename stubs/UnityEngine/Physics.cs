@@ -44,7 +44,7 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public float mass = 1f;
+        internal float mass = 1f;
         public Vector3 linearVelocity;
         internal Vector3 acceleration;
         internal Vector3 velocityChange;
