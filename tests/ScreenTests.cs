@@ -76,6 +76,13 @@ public class ScreenTests
         game.Run("click LoadLevelSelect");
         game.Run("frames 300");
         Assert.Equal("LevelSelect", SceneManager.GetActiveScene().name);
+        // The decoration spins about x at 10 degrees a second, y and z held at 55.
+        Transform decoration = game.Object("Decoration").transform;
+        float spin = decoration.eulerAngles.x;
+        game.Seconds(2);
+        Assert.Equal(spin + 20f, decoration.eulerAngles.x, 1);
+        Assert.Equal(55f, decoration.eulerAngles.y, 1);
+        Assert.Equal(55f, decoration.eulerAngles.z, 1);
         game.Run("keys Space");
         game.Run("frames 2");
         game.Run("keys");
