@@ -297,7 +297,7 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 extents;
 
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size / 2f; }
+        internal Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size / 2f; }
 
         internal Vector3 min => center - extents;
         internal Vector3 max => center + extents;
