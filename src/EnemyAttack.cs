@@ -35,7 +35,7 @@ public class EnemyAttack : MonoBehaviour
 
     IEnumerator WaitAttack()
     {
-        // Every routine begins heading left.
+        // Each leg heads the way the enemy faces, as another routine may have turned it.
         bool movingLeft = true;
         do
         {
@@ -51,6 +51,7 @@ public class EnemyAttack : MonoBehaviour
 
             //move until the limit on the current side is reached
             float elapsedTime = 0f;
+            movingLeft = transform.right.x > 0;
             // && binds tighter than ||, so this stops at the limit on the current side only.
             while (movingLeft && transform.position.x > leftLimit ||
                     !movingLeft && transform.position.x < rightLimit)

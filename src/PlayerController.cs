@@ -327,11 +327,13 @@ public class PlayerController : MonoBehaviour
                     topJointLaunchPos = topJoint.localPosition.y;
                     topExtremeLaunchPos = topExtremityJoint.localPosition.y;
                     botJointLaunchPos = botJoint.localPosition.y;
+                    thicknessJointAtAnimStart = thicknessJoint.localScale.x;
 
 
-                    // Clears the charge jiggle before the launch animation.
+                    // Clears the charge jiggle and shake before the launch animation.
                     botJoint.localRotation = Quaternion.Euler(0, 0, 0);
                     topJoint.localRotation = Quaternion.Euler(0, 0, 0);
+                    rootJoint.localPosition = Vector3.zero;
 
                 }
                 #endregion
@@ -368,6 +370,7 @@ public class PlayerController : MonoBehaviour
                 // Re-arms the once-per-launch second push checked in SecondImpulse.
                 firstYoyoBoostUsed = false;
                 propulsionStage++;
+                thicknessJointAtAnimStart = thicknessJoint.localScale.x;
 
                 if (launchFromBot)
                 {
@@ -391,8 +394,6 @@ public class PlayerController : MonoBehaviour
             float percentageAnim = animationTimer / maxAnimationTimeAfterLaunch;
 
             percentageAnim = afterLaunchCurve.Evaluate(percentageAnim);
-
-            thicknessJointAtAnimStart = thicknessJoint.localScale.x;
 
             if (launchFromBot)
             {
@@ -453,24 +454,28 @@ public class PlayerController : MonoBehaviour
         float extremNewPos = Mathf.Lerp(extremityJointBasePos, extremityEndPos, percentageAnim);
 
 
-        float thickness = Mathf.Lerp(1, thicknessEndValue, percentageAnim);
+        float thickness = Mathf.Lerp(thicknessJointAtAnimStart, thicknessEndValue, percentageAnim);
         thicknessJoint.localScale = new Vector3(thickness, thickness, thickness);
 
         joint.localPosition = new Vector3(joint.localPosition.x, jointNewPos, joint.localPosition.z);
 
         extremJoint.localPosition = new Vector3(extremJoint.localPosition.x, extremNewPos, extremJoint.localPosition.z);
 
-        // The opposite extremity eases from its squashed position back to rest over the same
-        // progress.
+        // The opposite joint and extremity ease from their squashed positions back to rest over
+        // the same progress.
         if (launchFromBot)
         {
             float topExtremNewPos = Mathf.Lerp(topExtremeLaunchPos, topExtremBasePos, percentageAnim);
             topExtremityJoint.localPosition = new Vector3(topExtremityJoint.localPosition.x, topExtremNewPos, topExtremityJoint.localPosition.z);
+            float topJointNewPos = Mathf.Lerp(topJointLaunchPos, topJointBasePos, percentageAnim);
+            topJoint.localPosition = new Vector3(topJoint.localPosition.x, topJointNewPos, topJoint.localPosition.z);
         }
         else
         {
             float botExtremNewPos = Mathf.Lerp(botExtremeLaunchPos, botExtremBasePos, percentageAnim);
             botExtremityJoint.localPosition = new Vector3(botExtremityJoint.localPosition.x, botExtremNewPos, botExtremityJoint.localPosition.z);
+            float botJointNewPos = Mathf.Lerp(botJointLaunchPos, botJointBasePos, percentageAnim);
+            botJoint.localPosition = new Vector3(botJoint.localPosition.x, botJointNewPos, botJoint.localPosition.z);
         }
     }
 
@@ -549,8 +554,8 @@ public class PlayerController : MonoBehaviour
             }
             else
             {
-                if (rollDirection == Vector3.back || rollDirection == (Vector3.back + Vector3.left)
-                    || rollDirection == Vector3.back + Vector3.right)
+                if (rollDirection == Vector3.back || rollDirection == (Vector3.back + Vector3.left).normalized
+                    || rollDirection == (Vector3.back + Vector3.right).normalized)
                 {
                     clamRigidbody.AddForceAtPosition(Vector3.down * rollIntensity,
                         offsetRollDirection);
@@ -565,13 +570,14 @@ public class PlayerController : MonoBehaviour
 
         if (airborne)
         {
+            Vector3 airDirection = rollDirection;
             if (rollDirection != Vector3.zero)
             {
                 // Scales only x, so sideways air control is xRollMultiplier times stronger than
                 // forward control.
-                rollDirection = new Vector3(rollDirection.x * xRollMultiplier, rollDirection.y, rollDirection.z);
+                airDirection = new Vector3(rollDirection.x * xRollMultiplier, rollDirection.y, rollDirection.z);
             }
-            clamRigidbody.AddForce(rollDirection * airSpeed);
+            clamRigidbody.AddForce(airDirection * airSpeed);
         }
 
         // The launch impulse is applied once, on the first physics step where the body is
@@ -684,8 +690,8 @@ public class PlayerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves the body out of any collider it overlaps. Each penetration found shifts the rigidbody
-    /// by direction * depth.
+    /// Moves the body out of any collider it overlaps. Each penetration found shifts the body's
+    /// transform by direction * depth.
     /// </summary>
     public void Unclip()
     {
@@ -701,7 +707,7 @@ public class PlayerController : MonoBehaviour
                 float depth;
                 if (Physics.ComputePenetration(pieceCollider, pieceCollider.transform.position, pieceCollider.transform.rotation, otherCollider, otherCollider.transform.position, otherCollider.transform.rotation, out direction, out depth))
                 {
-                    clamRigidbody.position += direction * depth;
+                    clamRigidbody.transform.position += direction * depth;
                     // Syncs transforms so the next ComputePenetration sees the shifted position.
                     Physics.SyncTransforms();
                 }

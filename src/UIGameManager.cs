@@ -52,7 +52,8 @@ public class UIGameManager : MonoBehaviour
 
     public void ShowTitleScreen()
     {
-        screenInGame.SetActive(true);
+        screenTitle.SetActive(true);
+        screenInGame.SetActive(false);
         screenPause.SetActive(false);
         screenWin.SetActive(false);
         screenOptions.SetActive(false);
@@ -66,6 +67,7 @@ public class UIGameManager : MonoBehaviour
         screenWin.SetActive(false);
         screenOptions.SetActive(false);
         screenOptions.SetActive(true);
+        UpdateLeaderboardDisplay();
     }
 
     public void PauseGame()

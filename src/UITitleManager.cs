@@ -64,6 +64,7 @@ public class UITitleManager : MonoBehaviour
     {
         screenTitle.SetActive(false);
         screenOptions.SetActive(true);
+        UpdateLeaderboardDisplay();
     }
 
     public void QuitGame()

@@ -38,6 +38,8 @@ public class bigAhhClam : MonoBehaviour
 
     IEnumerator BigAhhClamBehaviour()
     {
+        // The start is read once, so each cycle opens back towards the same spot.
+        Vector3 ogPos = transform.position;
         do
         {
             //beeping
@@ -57,7 +59,6 @@ public class bigAhhClam : MonoBehaviour
 
             //closing
 
-            Vector3 ogPos = transform.position;
             // Each phase lasts a fixed time whether or not the target is reached. The curves are
             // sampled in seconds since the phase began.
             float time = 0;

@@ -102,5 +102,32 @@ public class EnemyTests
         Assert.Equal(3, fishStage);
         Assert.Equal(2, maboiStage);
         Assert.Equal(2, clamStage);
+
+        // Each cycle opens back to the same spot.
+        float opened = clam.transform.position.z;
+        game.Seconds(20);
+        Assert.Equal(opened, clam.transform.position.z, 2);
+    }
+
+    [Fact]
+    public void LoopingEelEnteredAgainAfterALegStaysBetweenItsLimits()
+    {
+        using var game = new Game("Level1");
+        game.Find<EnemyAttack>().doLoop = true;
+        Transform eel = game.Object("Eel").transform;
+        float farthest = 0;
+        for (int entry = 0; entry < 2; entry++)
+        {
+            game.Player.SetActive(true);
+            game.Place(0, 0, 34);
+            game.Run("frames 2");
+            game.Player.SetActive(false);
+            for (int frame = 0; frame < 600; frame++)
+            {
+                game.Run("frames 1");
+                farthest = Math.Max(farthest, Math.Abs(eel.position.x));
+            }
+        }
+        Assert.InRange(farthest, 30f, 30.5f);
     }
 }

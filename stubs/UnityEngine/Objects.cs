@@ -239,6 +239,8 @@ namespace UnityEngine
 
         public Vector3 up => rotation * Vector3.up;
 
+        public Vector3 right => rotation * Vector3.right;
+
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
 
         public void Translate(Vector3 translation, Space relativeTo)
