@@ -12,22 +12,22 @@ public class PlayerDamageTakingUI : MonoBehaviour
     private float invincDuration = 1.0f;
     
     [SerializeField]
-    private UnityEngine.Material Top;
+    private Material Top;
     [SerializeField]
-    private UnityEngine.Material Mid;
+    private Material Mid;
     [SerializeField]
-    private UnityEngine.Material Bot;
+    private Material Bot;
     
     private float blinkDuration = 0.1f;
     private float reddeningTime = 0.3f;
-    private List<UnityEngine.Material> MaterialsToChange = new List<UnityEngine.Material>();
+    private List<Material> MaterialsToChange = new List<Material>();
     [SerializeField]
-    private List<UnityEngine.Renderer> RenderersToChange = new List<UnityEngine.Renderer>();
+    private List<Renderer> RenderersToChange = new List<Renderer>();
     
     public InGameUIController gameUIController; 
     public UIManager uiManager; 
     
-    private UnityEngine.Material playerMaterial;
+    private Material playerMaterial;
     private bool invincible = false;
     private float invincTimer = 0.0f;
     private int blinkCount = 0;
