@@ -97,8 +97,6 @@ public class bigAhhClam : MonoBehaviour
                 float newSpeedOpen = openCurve.Evaluate(time) * openSpeed;
                 Vector3 newPosOpen;
 
-                Vector3 openPos = ogPos + transform.forward * forwardDistance;
-
                 // Opening uses a Lerp fraction rather than degrees, so openSpeed is a rate factor
                 // here. Curve 1 at 60 fps moves about 1.7% per frame.
                 newRotationOpen = Quaternion.Lerp(newRotationOpen, openedAngle, newSpeedOpen * Time.deltaTime);
