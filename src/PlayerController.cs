@@ -618,20 +618,20 @@ public class PlayerController : MonoBehaviour
 
         if (activateSecondLaunch)
         {
-            Vector3 testVec = Vector3.zero;
+            Vector3 pushSide = Vector3.zero;
             if (launchFromBot)
             {
-                testVec = transform.up;
+                pushSide = transform.up;
             }
             else
             {
-                testVec = transform.up * -1;
+                pushSide = transform.up * -1;
             }
 
-            // The force points opposite testVec and is applied 0.25 along it. Its strength is the
+            // The force points opposite pushSide and is applied 0.25 along it. Its strength is the
             // full charge times jumpIntensity.
-            clamRigidbody.AddForceAtPosition(jumpChargeIntensity * jumpIntensity * testVec * -1, transform.position
-                    + testVec * 0.25f, ForceMode.Impulse);
+            clamRigidbody.AddForceAtPosition(jumpChargeIntensity * jumpIntensity * pushSide * -1, transform.position
+                    + pushSide * 0.25f, ForceMode.Impulse);
             activateSecondLaunch = false;
         }
     } 
