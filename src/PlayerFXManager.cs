@@ -22,7 +22,7 @@ public class PlayerFXManager : MonoBehaviour
     float rbMinVelocityImpact = 4f;
 
     bool coroutineRunning;
-    Coroutine coroutVar;
+    Coroutine contactFxDelayRoutine;
 
     Coroutine coroutImpact;
     bool impactReady = true;
@@ -60,7 +60,7 @@ public class PlayerFXManager : MonoBehaviour
             {
                 // Touching ground cancels any pending stop, so the contact effect keeps playing
                 // while grounded.
-                if (coroutVar != null) { StopCoroutine(coroutVar); }
+                if (contactFxDelayRoutine != null) { StopCoroutine(contactFxDelayRoutine); }
                 coroutineRunning = false;
                 foreach (var contact in collision.contacts)
                 {
@@ -87,7 +87,7 @@ public class PlayerFXManager : MonoBehaviour
             // first.
             if (!coroutineRunning)
             {
-                coroutVar = StartCoroutine(ContactFxDelay());
+                contactFxDelayRoutine = StartCoroutine(ContactFxDelay());
                 coroutineRunning = true;
             }
         }
